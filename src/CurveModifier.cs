@@ -1,0 +1,92 @@
+using UnityEngine;
+using UnityEngine.UI;
+/// <summary>
+/// Bends each character quad onto a circle of radius 1/curvature. A curvature of 0 gives an
+/// infinite radius.
+/// </summary>
+public class CurveModifier : BaseMeshEffect
+{
+    [SerializeField] private float curvature = 1;
+
+    private Text text;    
+    private bool needsClear;
+    private float currentCurvature;
+    private int currentTextLength;
+    private float multiplier;
+
+    protected override void Awake()
+    {
+        base.Awake();
+					    
+        text = GetComponent<Text>();	        
+    }
+
+	void Update()
+	{
+		// Values are resynced here only outside play mode. At runtime, resync happens only from
+		// ModifyMesh.
+		if (Application.isPlaying) return;
+
+		SyncComponents();
+		SyncValues();
+	}
+
+    public override void ModifyMesh (VertexHelper vh)
+    {
+        int count = vh.currentVertCount;
+        if (!IsActive() || count == 0 || needsClear)
+        {
+	        needsClear = false;
+	        vh.Clear();		       
+            return;
+        }
+        
+        int j = 0;        
+        for (int i = 0; i < count; i += 4)
+        {
+        	// More quads than the synced character count means the text changed, so this pass
+        	// drops the mesh and resyncs.
+        	if (j >= currentTextLength)
+        	{
+	            vh.Clear();
+	            SyncValues();
+	            return;		        		       
+        	}
+        			                  			
+            for (int k = 0; k < 4; k++)
+            {           
+            	UIVertex data = new UIVertex();
+	            vh.PopulateUIVertex (ref data, i + k);	                    
+	            	            
+	            // Radius plus vertex height gives the distance from the circle centre, and x
+	            // divided by the radius is the angle. A vertex at x = 0 keeps its x and y.
+	            float dy = currentCurvature + data.position.y;	            	            
+            	float dxdyInRadian = data.position.x / currentCurvature;
+
+	            data.position.x = Mathf.Sin(dxdyInRadian) * (dy);
+	            data.position.y = -currentCurvature + dy * Mathf.Cos(dxdyInRadian);
+	            
+	           	vh.SetUIVertex(data, i + k);
+            }
+            
+            j++;	            
+        }
+    }
+
+    private void SyncValues()
+    {
+        // Resyncs only when the length or the curvature changed. A length change also forces the
+        // next mesh pass to clear.
+        float newCurvature = curvature == 0 ? Mathf.Infinity : 1f / curvature;
+		if (currentTextLength != text.text.Length) needsClear = true;
+        else if (currentCurvature == newCurvature) return;
+        
+        currentCurvature = newCurvature;
+        currentTextLength = text.text.Length;
+    }
+
+    private void SyncComponents()
+    {
+        if (text == null) text = GetComponent<Text>();
+    }
+}
