@@ -16,11 +16,12 @@ public static class Scene
     static GameObject continuePage, consentPage;
 
     /// <summary>
-    /// Loads the scene with its prefabs and starts the game.
+    /// Loads the scene with its prefabs and shows its first frame.
     /// </summary>
     public static void Launch(int seed)
     {
         Loop.Launch(typeof(Controller).Assembly, seed, Lay);
+        Loop.Frame();
     }
 
     static GameObject Make(string name, Transform parent, params Type[] components)
@@ -84,6 +85,7 @@ public static class Scene
         water.AddComponent<LowPolyWaterScript>().material = new Material(Shader.Find("LowPolyWater"));
         GameObject pedestal = Make("Pedestal", null, typeof(MeshRenderer), typeof(MeshCollider));
         pedestal.transform.localPosition = new Vector3(0, -0.5f, 0);
+        pedestal.transform.localScale = new Vector3(0.9f, 1, 0.9f);
         EnvironmentHandler environment = pedestal.AddComponent<EnvironmentHandler>();
         Set(environment, "water", water.GetComponent<LowPolyWaterScript>());
         Set(environment, "confetti", Make("Confetti", null, typeof(ParticleSystem)).GetComponent<ParticleSystem>());

@@ -369,7 +369,7 @@ public sealed class Shooter : Singleton<Shooter>
     {
         // Tower calls this when the last block of a colour leaves the tower. The ball is redrawn
         // only if that colour is the one loaded.
-        if (currentColor == color)
+        if (currentColor != color)
         {
             return;
         }
