@@ -18,5 +18,6 @@ public class ShooterTests
         Loop.Advance(1);
         Assert.False(Controller.HasWon());
         Assert.NotEqual(loaded, Shooter.i.GetColor());
+        Scene.Run("type blocksColors");
     }
 }
