@@ -20,7 +20,7 @@ public sealed class IronSource
     public void loadBanner()
     {
         Console.WriteLine("[ads] banner loaded");
-        IronSourceEvents.RaiseBannerAdLoaded();
+        IronSourceEvents.onBannerAdLoadedEvent?.Invoke();
     }
 
     public void destroyBanner()
@@ -31,7 +31,7 @@ public sealed class IronSource
     public void showInterstitial()
     {
         Console.WriteLine("[ads] interstitial shown");
-        IronSourceEvents.RaiseInterstitialAdClosed();
+        IronSourceEvents.onInterstitialAdClosedEvent?.Invoke();
     }
 
     public bool isRewardedVideoAvailable()
@@ -42,8 +42,8 @@ public sealed class IronSource
     public void showRewardedVideo()
     {
         Console.WriteLine("[ads] rewarded video shown");
-        IronSourceEvents.RaiseRewardedVideoAdRewarded(new IronSourcePlacement("ball", 3));
-        IronSourceEvents.RaiseRewardedVideoAdClosed();
+        IronSourceEvents.onRewardedVideoAdRewardedEvent?.Invoke(new IronSourcePlacement("ball", 3));
+        IronSourceEvents.onRewardedVideoAdClosedEvent?.Invoke();
     }
 }
 
@@ -71,28 +71,8 @@ public sealed class IronSourcePlacement
 
 public static class IronSourceEvents
 {
-    public static event Action onBannerAdLoadedEvent;
-    public static event Action onInterstitialAdClosedEvent;
-    public static event Action<IronSourcePlacement> onRewardedVideoAdRewardedEvent;
-    public static event Action onRewardedVideoAdClosedEvent;
-
-    internal static void RaiseBannerAdLoaded()
-    {
-        onBannerAdLoadedEvent?.Invoke();
-    }
-
-    internal static void RaiseInterstitialAdClosed()
-    {
-        onInterstitialAdClosedEvent?.Invoke();
-    }
-
-    internal static void RaiseRewardedVideoAdRewarded(IronSourcePlacement placement)
-    {
-        onRewardedVideoAdRewardedEvent?.Invoke(placement);
-    }
-
-    internal static void RaiseRewardedVideoAdClosed()
-    {
-        onRewardedVideoAdClosedEvent?.Invoke();
-    }
+    public static Action onBannerAdLoadedEvent;
+    public static Action onInterstitialAdClosedEvent;
+    public static Action<IronSourcePlacement> onRewardedVideoAdRewardedEvent;
+    public static Action onRewardedVideoAdClosedEvent;
 }

@@ -1,75 +1,32 @@
-// Stand-in for the text ornament effects (BetterOutline, SoftShadow, InnerOutline): they keep their settings and leave the mesh as it is, prints one line per setting change.
+// Stand-in for the text ornaments (BetterOutline, SoftShadow, InnerOutline): they keep their settings and print each one set; rendering is not rebuilt, so the mesh is left as it is.
 using System;
-using System.Globalization;
+using UnityEngine;
+using UnityEngine.UI;
 
-public class BetterOutline : UnityEngine.UI.BaseMeshEffect
+public abstract class TextOrnament : BaseMeshEffect
 {
-    [UnityEngine.SerializeField]
-    private UnityEngine.Vector2 m_EffectDistance;
-
-    public UnityEngine.Vector2 effectDistance
+    protected void Print(FormattableString setting)
     {
-        get
-        {
-            return m_EffectDistance;
-        }
-        set
-        {
-            m_EffectDistance = value;
-            Console.WriteLine($"[text effects] BetterOutline distance ({value.x.ToString(CultureInfo.InvariantCulture)}, {value.y.ToString(CultureInfo.InvariantCulture)})");
-        }
+        Console.WriteLine("[text effects] " + GetType().Name + " " + FormattableString.Invariant(setting));
     }
 
-    public override void ModifyMesh(UnityEngine.UI.VertexHelper vh)
-    {
-        // Rendering is not rebuilt: the mesh is left as it is.
-    }
+    public override void ModifyMesh(VertexHelper vh) { }
 }
 
-public class SoftShadow : UnityEngine.UI.BaseMeshEffect
+public abstract class ShadowOrnament : TextOrnament
 {
-    [UnityEngine.SerializeField]
-    private UnityEngine.Vector2 m_EffectDistance;
+    [SerializeField] Vector2 m_EffectDistance;
 
-    public UnityEngine.Vector2 effectDistance
-    {
-        get
-        {
-            return m_EffectDistance;
-        }
-        set
-        {
-            m_EffectDistance = value;
-            Console.WriteLine($"[text effects] SoftShadow distance ({value.x.ToString(CultureInfo.InvariantCulture)}, {value.y.ToString(CultureInfo.InvariantCulture)})");
-        }
-    }
-
-    public override void ModifyMesh(UnityEngine.UI.VertexHelper vh)
-    {
-        // Rendering is not rebuilt: the mesh is left as it is.
-    }
+    public Vector2 effectDistance { get { return m_EffectDistance; } set { m_EffectDistance = value; Print($"distance ({value.x}, {value.y})"); } }
 }
 
-public class InnerOutline : UnityEngine.UI.BaseMeshEffect
+public class BetterOutline : ShadowOrnament { }
+
+public class SoftShadow : ShadowOrnament { }
+
+public class InnerOutline : TextOrnament
 {
-    [UnityEngine.SerializeField]
-    private float m_OutlineThickness;
+    [SerializeField] float m_OutlineThickness;
 
-    public float outlineThickness
-    {
-        get
-        {
-            return m_OutlineThickness;
-        }
-        set
-        {
-            m_OutlineThickness = value;
-            Console.WriteLine($"[text effects] InnerOutline thickness {value.ToString(CultureInfo.InvariantCulture)}");
-        }
-    }
-
-    public override void ModifyMesh(UnityEngine.UI.VertexHelper vh)
-    {
-        // Rendering is not rebuilt: the mesh is left as it is.
-    }
+    public float outlineThickness { get { return m_OutlineThickness; } set { m_OutlineThickness = value; Print($"thickness {value}"); } }
 }
