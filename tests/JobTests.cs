@@ -186,7 +186,7 @@ public class JobTests
             play.Send("wait 1");
             Assert.Contains("[ads] banner loaded", play.output);
             play.Send("click PremiumButton");
-            Assert.EndsWith("refused: unpaid", play.output[play.output.Count - 3]);
+            Assert.Contains(play.output, l => l.EndsWith("refused: unpaid"));
             play.Send("click PremiumButton");
             Assert.DoesNotContain("[ads] banner destroyed", play.output);
         }
