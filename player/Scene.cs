@@ -223,7 +223,7 @@ public static class Scene
         }
     }
 
-    static string Hex(Color c)
+    public static string Hex(Color c)
     {
         return "#" + string.Concat(new[] { c.r, c.g, c.b }.Select(v => Mathf.RoundToInt(v * 255).ToString("X2")));
     }

@@ -151,7 +151,7 @@ public class JobTests
     [Fact]
     public void ColourblindToggleRepaintsAndIsSaved()
     {
-        string[] palette = Parameters.COLORBLIND_BLOCK_COLORS.Select(c => "#" + string.Concat(new[] { c.r, c.g, c.b }.Select(v => Mathf.RoundToInt(v * 255).ToString("X2")))).ToArray();
+        string[] palette = Parameters.COLORBLIND_BLOCK_COLORS.Select(Scene.Hex).ToArray();
         using (Play play = new Play())
         {
             play.Send("click ColorblindButton");

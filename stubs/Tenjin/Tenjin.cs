@@ -94,11 +94,7 @@ public static class MiniJson
                 {
                     return whole;
                 }
-                if (element.TryGetDouble(out double real))
-                {
-                    return real;
-                }
-                return double.Parse(element.GetRawText(), NumberStyles.Float, CultureInfo.InvariantCulture);
+                return element.GetDouble();
             case JsonValueKind.True:
                 return true;
             case JsonValueKind.False:
