@@ -63,7 +63,7 @@ public sealed class Controller : Singleton<Controller>
 	protected override void OnLevelStarted()
 	{
 		//Game:Time2Level2
-		if(appLaunchedFirstAt > 0f && currentLevel == 2)
+		if(appLaunchedFirstAt >= 0f && currentLevel == 2)
 		{
 			Analytics.SendDesignEvent("Game:Time2Level2", Time.unscaledTime - appLaunchedFirstAt);
 			appLaunchedFirstAt = -1f;

@@ -87,6 +87,17 @@ public class JobTests
         }
     }
 
+    /// <summary>
+    /// Taps to start a level that waits for it, then shoots once.
+    /// </summary>
+    static void StartAndShoot(Play play)
+    {
+        string[] block = play.Look().First();
+        play.Send($"tap {block[0]} {block[1]}");
+        play.Send("wait 4");
+        play.Shoot(true);
+    }
+
     [Fact]
     public void WinSavesTheLevelAndGoesOnThroughAnInterstitial()
     {
@@ -101,7 +112,12 @@ public class JobTests
             using (Play again = new Play(play.saves))
             {
                 Assert.StartsWith("level 2", again.Status);
+                StartAndShoot(again);
+                Assert.Contains("[analytics] progression Start Level 2", again.output);
+                Assert.DoesNotContain(again.output, l => l.Contains("Time2Level2"));
             }
+            StartAndShoot(play);
+            Assert.Single(play.output, l => l.StartsWith("[analytics] design Game:Time2Level2 "));
         }
     }
 
