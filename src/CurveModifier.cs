@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 /// <summary>
 /// Bends each character quad onto a circle of radius 1/curvature. A curvature of 0 gives an
-/// infinite radius.
+/// infinite radius, which leaves the text straight.
 /// </summary>
 public class CurveModifier : BaseMeshEffect
 {
@@ -57,6 +57,7 @@ public class CurveModifier : BaseMeshEffect
             {           
             	UIVertex data = new UIVertex();
 	            vh.PopulateUIVertex (ref data, i + k);	                    
+	            if (float.IsInfinity(currentCurvature)) continue;
 	            	            
 	            // Radius plus vertex height gives the distance from the circle centre, and x
 	            // divided by the radius is the angle. A vertex at x = 0 keeps its x and y.

@@ -118,7 +118,7 @@ public class TextAnimator : BaseMeshEffect
     {
 		//Use to play backward
 		if (rate > 1f)
-			return (2f - rate) * multiplier - (currentTextLength - charPosition) * currentOffset;
+			return (2f - rate) * multiplier - (currentTextLength - 1 - charPosition) * currentOffset;
 
 		return rate * multiplier - charPosition * currentOffset;
     }

@@ -51,6 +51,11 @@ public class TextTests
                 Assert.Equal(p, q);
             }
         }
+
+        // A curvature of 0 set at runtime leaves the text straight.
+        text = Make("ab", typeof(CurveModifier));
+        typeof(CurveModifier).GetField("curvature", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(text.GetComponent<CurveModifier>(), 0f);
+        Assert.Equal(before.Select(v => v.position), Rebuild(text).Select(v => v.position));
     }
 
     [Fact]
