@@ -10,7 +10,7 @@ public class CurveModifier : BaseMeshEffect
 
     private Text text;    
     private bool needsClear;
-    private float currentCurvature;
+    private float currentRadius;
     private int currentTextLength;
     private float multiplier;
 
@@ -57,15 +57,15 @@ public class CurveModifier : BaseMeshEffect
             {           
             	UIVertex data = new UIVertex();
 	            vh.PopulateUIVertex (ref data, i + k);	                    
-	            if (float.IsInfinity(currentCurvature)) continue;
+	            if (float.IsInfinity(currentRadius)) continue;
 	            	            
 	            // Radius plus vertex height gives the distance from the circle centre, and x
 	            // divided by the radius is the angle. A vertex at x = 0 keeps its x and y.
-	            float dy = currentCurvature + data.position.y;	            	            
-            	float dxdyInRadian = data.position.x / currentCurvature;
+	            float dy = currentRadius + data.position.y;	            	            
+            	float angle = data.position.x / currentRadius;
 
-	            data.position.x = Mathf.Sin(dxdyInRadian) * (dy);
-	            data.position.y = -currentCurvature + dy * Mathf.Cos(dxdyInRadian);
+	            data.position.x = Mathf.Sin(angle) * dy;
+	            data.position.y = -currentRadius + dy * Mathf.Cos(angle);
 	            
 	           	vh.SetUIVertex(data, i + k);
             }
@@ -78,11 +78,11 @@ public class CurveModifier : BaseMeshEffect
     {
         // Resyncs only when the length or the curvature changed. A length change also forces the
         // next mesh pass to clear.
-        float newCurvature = curvature == 0 ? Mathf.Infinity : 1f / curvature;
+        float newRadius = curvature == 0 ? Mathf.Infinity : 1f / curvature;
 		if (currentTextLength != text.text.Length) needsClear = true;
-        else if (currentCurvature == newCurvature) return;
+        else if (currentRadius == newRadius) return;
         
-        currentCurvature = newCurvature;
+        currentRadius = newRadius;
         currentTextLength = text.text.Length;
     }
 
