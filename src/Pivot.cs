@@ -4,7 +4,7 @@ public sealed class Pivot : Singleton<Pivot>
 {
 	private Animatronic.Value startAnimation;
 	private float targetHeight;
-	private float spinCount;
+	private float spinAngle;
 	private bool ready;
 	private float currentAngle;
 	private float targetAngle;
@@ -50,13 +50,13 @@ public sealed class Pivot : Singleton<Pivot>
   {
     targetHeight = y;
     // Negative full turns, e.g. 2 spins gives -720 degrees over the start animation.
-    this.spinCount = spinCount * -360;
+    spinAngle = spinCount * -360;
     startAnimation.PlayForward(false);
   }
 
   private void OnAnimation (float value)
   {
-    transform.eulerAngles = new Vector3(0, spinCount * value, 0);
+    transform.eulerAngles = new Vector3(0, spinAngle * value, 0);
     transform.position = new Vector3(0, targetHeight * value, 0);
   }
 
