@@ -252,28 +252,28 @@ public sealed class Tower : Singleton<Tower>
         if (shape == 1)
         {
             // HEXAGONAL
-            float invTanA = Mathf.Sin(angle - offset);
+            float invSin = Mathf.Sin(angle - offset);
             // 1000 stands in for the division by zero and always loses to the other factor in Min.
-            if (invTanA == 0)
+            if (invSin == 0)
             {
-                invTanA = 1000;
+                invSin = 1000;
             }
             else
             {
-                invTanA = 1 / Mathf.Abs(invTanA);
+                invSin = 1 / Mathf.Abs(invSin);
             }
 
-            float invTanB = Mathf.Cos(angle - offset);
-            if (invTanB == 0)
+            float invCos = Mathf.Cos(angle - offset);
+            if (invCos == 0)
             {
-                invTanB = 1000;
+                invCos = 1000;
             }
             else
             {
-                invTanB = 1 / Mathf.Abs(invTanB);
+                invCos = 1 / Mathf.Abs(invCos);
             }
 
-            r = Mathf.Min(r * Mathf.Min(invTanA, invTanB) / 1.2f, r * 1.1f);
+            r = Mathf.Min(r * Mathf.Min(invSin, invCos) / 1.2f, r * 1.1f);
             return new Vector3(r * Mathf.Cos(angle), height, r * Mathf.Sin(angle));
         }
 
