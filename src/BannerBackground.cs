@@ -39,8 +39,7 @@ public sealed class BannerBackground : Singleton<BannerBackground>
         canvasScaler.referencePixelsPerUnit = 100f;
 
         instance = new GameObject ( "Image", typeof ( RectTransform ), typeof ( Image ), typeof ( BannerBackground ) ).GetComponent<BannerBackground> ();
-        var trans = canvasGO.transform;
-        instance.transform.SetParent ( trans );
+        instance.transform.SetParent ( canvasGO.transform );
         instance.transform.SetAsLastSibling ();
     }
 

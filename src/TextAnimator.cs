@@ -84,9 +84,7 @@ public class TextAnimator : BaseMeshEffect
     {    
     	for (int i = 0; i < propertyAnimators.Length; i++)
     	{
-    		var animator = propertyAnimators[i];
-
-    		animator.GetPropertyValue(rate, center, ref uiVertex);
+    		propertyAnimators[i].GetPropertyValue(rate, center, ref uiVertex);
     	}
     }
 
