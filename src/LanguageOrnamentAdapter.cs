@@ -13,14 +13,14 @@ public class LanguageOrnamentAdapter : MonoBehaviour
         // The enum name is lowercased, so entries must use lowercase names such as "french".
         string language = Application.systemLanguage.ToString().ToLower();
         // The first matching entry wins. With no match, the inspector values stay as they are.
-        foreach (var t in settings)
+        foreach (var languageSettings in settings)
         {
-            if (t.language != language)
+            if (languageSettings.language != language)
             {
                 continue;
             }
 
-            ApplySettings(t);
+            ApplySettings(languageSettings);
             break;
         }
     }
